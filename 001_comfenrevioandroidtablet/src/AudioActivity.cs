@@ -94,7 +94,7 @@ namespace com.fenrevio.android.tablet
 		{
 			base.OnCreate(bundle);
 
-			SetContentView(Resource.Layout.audio);
+			SetContentView(Resource.Layout.AudioView);
 			try
 			{
 				string appVersionName = PackageManager.GetPackageInfo(PackageName, 0).VersionName;
@@ -111,7 +111,7 @@ namespace com.fenrevio.android.tablet
 			// Our controls from the UI
 			txtTitle = FindViewById<TextView>(Resource.Id.txtTitle);
 
-			musicProgress = FindViewById<SeekBar>(Resource.Id.seekBar1);
+			musicProgress = FindViewById<SeekBar>(Resource.Id.audioProgress);
 			musicProgress.Enabled = false;
 
 			btnPlay = FindViewById<ImageButton>(Resource.Id.btnPlay);

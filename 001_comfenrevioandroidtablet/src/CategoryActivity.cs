@@ -48,7 +48,7 @@ namespace com.fenrevio.android.tablet
         {
             base.OnCreate(bundle);
 
-            SetContentView(Resource.Layout.category);
+            SetContentView(Resource.Layout.CategoryView);
             try
             {
                 string appVersionName = PackageManager.GetPackageInfo(PackageName, 0).VersionName;

@@ -48,7 +48,7 @@ namespace com.fenrevio.android.tablet
 		protected override void OnCreate (Bundle bundle)
 		{
 			base.OnCreate (bundle);
-			SetContentView (Resource.Layout.MyExamQuestions);
+			SetContentView (Resource.Layout.ExamQuestionsView);
 
 			try
 			{
@@ -59,11 +59,11 @@ namespace com.fenrevio.android.tablet
 			catch{}
 
 
-			parentLayout = FindViewById<LinearLayout> (Resource.Id.layout_main);
+			parentLayout = FindViewById<LinearLayout> (Resource.Id.parentLayout);
 			btnPrev = FindViewById<Button>(Resource.Id.btnPrev);
 			btnDone = FindViewById<Button>(Resource.Id.btnDone);
 			btnNext = FindViewById<Button>(Resource.Id.btnNext);
-			txtQuestion = FindViewById<TextView> (Resource.Id.lblQuestion);
+			txtQuestion = FindViewById<TextView> (Resource.Id.txtQuestion);
 			rdoAnswers = FindViewById<RadioGroup> (Resource.Id.rdoAnswers);
 			txtExamName = FindViewById<TextView> (Resource.Id.txtExamName);
 			lblQuestionProgress = FindViewById<TextView> (Resource.Id.lblQuestionProgress);

@@ -14,6 +14,7 @@ using Android.Views.InputMethods;
 using Java.Lang;
 using com.fenrevio.android.objects;
 using com.fenrevio.android.tablet;
+using MediaAPI = com.fenrevio.android.objects.MediaAPI;
 
 namespace com.fenrevio.android.tablet
 {
@@ -53,7 +54,7 @@ namespace com.fenrevio.android.tablet
             {
             }
 
-            txtSearch = FindViewById<EditText>(Resource.Id.txtSearch);
+            txtSearch = FindViewById<EditText>(Resource.Id.txtSearchTitle);
             btnSearch = FindViewById<Button>(Resource.Id.btnSearch);
 
             parentLayout = FindViewById<LinearLayout>(Resource.Id.parentLayout);

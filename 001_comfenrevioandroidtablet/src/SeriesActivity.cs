@@ -15,6 +15,7 @@ using Android.Net;
 using Java.Lang;
 using com.fenrevio.android.objects;
 using com.fenrevio.android.tablet;
+using MediaAPI = com.fenrevio.android.objects.MediaAPI;
 
 namespace com.fenrevio.android.tablet
 {

@@ -36,8 +36,8 @@ namespace com.fenrevio.android.tablet
             catch
             {
             }
-            btnSave = FindViewById<Button>(Resource.Id.btnSaveSettings);
-            txtEmail = FindViewById<EditText>(Resource.Id.txtEmailAddress);
+            btnSave = FindViewById<Button>(Resource.Id.btnSave);
+            txtEmail = FindViewById<EditText>(Resource.Id.txtEmail);
             txtKey = FindViewById<EditText>(Resource.Id.txtKey);
             btnSave.Click += new EventHandler(this.btnSave_Click);
         }

@@ -53,13 +53,13 @@ namespace com.fenrevio.android.tablet
             this.RequestWindowFeature(WindowFeatures.NoTitle);
             this.Window.SetFlags(WindowManagerFlags.Fullscreen, WindowManagerFlags.Fullscreen);
 
-            SetContentView (Resource.Layout.Main);
+            SetContentView (Resource.Layout.VideoView);
             _context = this;
             string videoID = Intent.Extras.GetString("videoURI");
             mediaID = Intent.Extras.GetString("videoID");
             bRequireAccept = bool.Parse(Intent.Extras.GetString("RequireAccept"));
             videoURI = CGlobals.mainURI + "Medias/" + CGlobals.User.AccountID + "/" + videoID;
-            videoView1 = FindViewById<VideoView>(Resource.Id.CurrentPlaying);
+            videoView1 = FindViewById<VideoView>(Resource.Id.videoView1);
             if (bundle == null)
             {
                 try

@@ -73,7 +73,7 @@ namespace com.fenrevio.android.objects
         {
 
             Controller control = new Controller();
-            control.Url = "https://controller.example/Controller.asmx";
+            control.Url = Environment.GetEnvironmentVariable("CONTROLLER_URL") ?? "https://controller.example/Controller.asmx";
 
             com.fenrevio.android.objects.ControlAPI.CDeviceInfo deviceInfo = new com.fenrevio.android.objects.ControlAPI.CDeviceInfo();
             com.fenrevio.android.objects.MediaAPI.CDeviceInfo dInfo = new com.fenrevio.android.objects.MediaAPI.CDeviceInfo();

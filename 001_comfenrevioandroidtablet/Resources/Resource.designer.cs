@@ -50,6 +50,9 @@ namespace com.fenrevio.android.tablet
             // aapt resource value: 0x7f020001
             public const int thumb_loading_small = 2130837505;
             
+            // aapt resource value: 0x7f020002
+            public const int puaseButton = 2130837506;
+            
             static Drawable()
             {
                 Android.Runtime.ResourceIdManager.UpdateIdValues();
