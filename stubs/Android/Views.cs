@@ -78,9 +78,9 @@ namespace Android.Views
 
         internal virtual string Details() { return ""; }
 
-        internal void Describe(StringBuilder sb, string indent)
+        internal void Describe(StringBuilder sb, string indent, string label = "")
         {
-            sb.Append(indent + GetType().Name);
+            sb.Append(indent + label + GetType().Name);
             if (Id != 0) sb.Append(" #" + Device.NameOf("Id", Id));
             sb.Append(Details());
             if (Background.HasValue) sb.Append(" bg=" + Background.Value);

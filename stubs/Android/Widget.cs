@@ -99,7 +99,7 @@ namespace Android.Widget
         {
             int n = 0;
             foreach (View child in Children)
-                if (child is RadioButton) child.Describe(sb, indent + "[" + n++ + "] ");
+                if (child is RadioButton) child.Describe(sb, indent, "[" + n++ + "] ");
         }
     }
 
@@ -212,7 +212,7 @@ namespace Android.Widget
         internal override void DescribeChildren(StringBuilder sb, string indent)
         {
             if (rows == null) return;
-            for (int i = 0; i < rows.Count; i++) rows[i].Describe(sb, indent + "[" + i + "] ");
+            for (int i = 0; i < rows.Count; i++) rows[i].Describe(sb, indent, "[" + i + "] ");
         }
     }
 
