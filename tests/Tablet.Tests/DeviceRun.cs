@@ -15,6 +15,13 @@ namespace Tablet.Tests
 
         public DeviceRun() { Directory.CreateDirectory(Home); }
 
+        // A tablet registered to this server, as the Settings screen saves it.
+        public DeviceRun(ServerRun server, string user = "alice", string password = "secret") : this()
+        {
+            ControllerUrl = server.ControllerUrl;
+            File.WriteAllLines(Path.Combine(Home, "MediaAPI.dat"), new[] { "127.0.0.1", server.Port.ToString(), user, password, "aPhone" });
+        }
+
         public List<string> Run(params string[] commands)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
