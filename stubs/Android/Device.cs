@@ -90,10 +90,14 @@ namespace Android.Runtime
                     if (!v.Enabled || v.Visibility != ViewStates.Visible) throw new Exception(arg + " is not enabled");
                     Run(() => v.PerformClick());
                     break;
-                case "item": Run(() => Find<ListView>(arg).Tap(int.Parse(w[2]))); break;
+                case "item":
+                    View row = Find<ListView>(arg).Row(int.Parse(w[2]));
+                    Run(() => ((ListView)row.Parent).Tap(row));
+                    break;
                 case "check":
                     RadioButton[] radios = Find<RadioGroup>(arg).Children.OfType<RadioButton>().ToArray();
-                    Run(() => radios[int.Parse(w[2])].Checked = true);
+                    RadioButton radio = radios[int.Parse(w[2])];
+                    Run(() => radio.Checked = true);
                     break;
                 case "press":
                     Dialog top = Top == null ? null : Dialogs.LastOrDefault(d => d.Owner == Top);

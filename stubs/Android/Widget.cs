@@ -201,10 +201,15 @@ namespace Android.Widget
         }
 
         // A row with its own Click handler takes the tap; otherwise ItemClick fires.
-        internal void Tap(int position)
+        internal View Row(int position)
         {
             if (rows == null || position < 0 || position >= rows.Count) throw new Exception("no row " + position);
-            View row = rows[position];
+            return rows[position];
+        }
+
+        internal void Tap(View row)
+        {
+            int position = rows.IndexOf(row);
             if (row.HasClick) row.PerformClick();
             else if (ItemClick != null) ItemClick(this, new ItemClickEventArgs(this, row, position, adapter.GetItemId(position)));
         }
