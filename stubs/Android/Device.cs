@@ -121,7 +121,11 @@ namespace Android.Runtime
                 case "power":
                     Intent intent = new Intent(arg == "off" ? Intent.ActionScreenOff : Intent.ActionScreenOn);
                     foreach (var r in Receivers.ToArray())
-                        if (r.Value.Actions.Contains(intent.Action)) Run(() => r.Key.OnReceive(Application.Context, intent));
+                        if (r.Value.Actions.Contains(intent.Action))
+                        {
+                            Console.WriteLine("broadcast " + intent.Action + " to " + r.Key.GetType().Name);
+                            Run(() => r.Key.OnReceive(Application.Context, intent));
+                        }
                     break;
                 default: throw new Exception("unknown command: " + w[0]);
             }
@@ -254,6 +258,8 @@ namespace Android.Runtime
             Activity top = Top;
             sb.AppendLine("=== " + (top == null ? "(no screen)" : top.Title + " [" + top.GetType().Name + "]"));
             if (top != null && top.Content != null) top.Content.Describe(sb, "");
+            foreach (MediaPlayer mp in Players.Where(p => p.Context == top))
+                sb.AppendLine("[media] " + (mp.IsPlaying ? "playing" : "not playing") + " at " + mp.CurrentPosition + " of " + mp.Duration + " ms");
             foreach (Dialog d in Dialogs.Where(x => x.Owner == top)) d.Describe(sb);
             Console.Write(sb.ToString());
             Console.Out.Flush();

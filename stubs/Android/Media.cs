@@ -1,5 +1,5 @@
 // Stand-in for Android.Media of Mono.Android: a MediaPlayer that fetches its URI over HTTP and
-// plays for as many milliseconds as the file has bytes, or until the device's `complete` command.
+// plays for as many seconds as the file has bytes, or until the device's `complete` command.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -37,7 +37,7 @@ namespace Android.Media
             byte[] data;
             try { string type; data = Device.Fetch(uri.ToString(), out type); }
             catch (Exception) { return null; }
-            MediaPlayer mp = new MediaPlayer { Context = context, duration = data.Length };
+            MediaPlayer mp = new MediaPlayer { Context = context, duration = data.Length * 1000 };
             Device.Players.Add(mp);
             Device.Post(() =>
             {
