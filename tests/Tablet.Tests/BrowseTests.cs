@@ -78,7 +78,7 @@ namespace Tablet.Tests
                 Assert.DoesNotContain("[dialog]", s[15]);
                 Assert.Contains("LOG alice D1: OpenMedia\nLOG alice D1: CloseMedia\nLOG alice D1: Accepted\n"
                     + "LOG alice D1: OpenMedia\nLOG alice D1: CloseMedia\nLOG alice D1: Declined\n"
-                    + "LOG alice D2: OpenMedia\nLOG alice D2: CloseMedia\n", server.Log.Replace("\r", ""));
+                    + "LOG alice D2: OpenMedia\nLOG alice D2: CloseMedia\n", server.Log);
             }
         }
     }

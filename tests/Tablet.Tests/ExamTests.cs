@@ -24,8 +24,8 @@ namespace Tablet.Tests
                 Assert.Contains("[dialog] \"Your Exam Score is: 3 of 3 - 100%\" [OK]", s[9]);
                 Assert.Contains("[CategoryActivity]", s[10]);
                 Assert.Contains("[dialog] \"You have already completed this exam.\" [OK]", s[11]);
-                Assert.Contains("LOG alice E1: OpenExam\nLOG alice E1: View Question 1\nLOG alice E1: Answered Question 1\n", server.Log.Replace("\r", ""));
-                Assert.Contains("LOG alice E1: Answered Question 3\nLOG alice E1: exam completed\n", server.Log.Replace("\r", ""));
+                Assert.Contains("LOG alice E1: OpenExam\nLOG alice E1: View Question 1\nLOG alice E1: Answered Question 1\n", server.Log);
+                Assert.Contains("LOG alice E1: Answered Question 3\nLOG alice E1: exam completed\n", server.Log);
             }
         }
 

@@ -21,7 +21,7 @@ namespace Tablet.Tests
                 Assert.Contains("#btnPause src=" + images + "pause.png disabled\n  ImageButton #btnStop src=" + images + "stop.png disabled\n", s[5]);
                 Assert.Contains("[dialog] \"I have read and understood this material.\" [Accept] [Decline]", s[6]);
                 Assert.Contains("[RequiredViewActivity]", s[7]);
-                Assert.Contains("LOG alice A1: OpenMedia\nLOG alice A1: CloseMedia\nLOG alice A1: Accepted\n", server.Log.Replace("\r", ""));
+                Assert.Contains("LOG alice A1: OpenMedia\nLOG alice A1: CloseMedia\nLOG alice A1: Accepted\n", server.Log);
             }
         }
 
@@ -53,7 +53,7 @@ namespace Tablet.Tests
                 Assert.Contains("[CategoryActivity]", s[5]);
                 Assert.Contains("[dialog] \"Can't play this video.\" [OK]", s[6]);
                 Assert.Contains("[CategoryActivity]", s[7]);
-                Assert.Contains("LOG alice V2: OpenMedia\nLOG alice V2: CloseMedia\nLOG alice V3: OpenMedia\nLOG alice V3: CloseMedia\n", server.Log.Replace("\r", ""));
+                Assert.Contains("LOG alice V2: OpenMedia\nLOG alice V2: CloseMedia\nLOG alice V3: OpenMedia\nLOG alice V3: CloseMedia\n", server.Log);
             }
         }
 
@@ -66,7 +66,7 @@ namespace Tablet.Tests
                 Assert.Contains("[media] not playing at", s[3]);
                 Assert.Contains("[dialog] \"I have read and understood this material.\" [Accept] [Decline]", s[3]);
                 Assert.Contains("[RequiredViewActivity]", s[4]);
-                Assert.Contains("LOG alice V1: OpenMedia\nLOG alice V1: CloseMedia\nLOG alice V1: Declined\n", server.Log.Replace("\r", ""));
+                Assert.Contains("LOG alice V1: OpenMedia\nLOG alice V1: CloseMedia\nLOG alice V1: Declined\n", server.Log);
             }
         }
     }

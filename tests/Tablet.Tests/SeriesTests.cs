@@ -19,8 +19,8 @@ namespace Tablet.Tests
                 Assert.Contains("[SeriesActivity]", s[8]);
                 Assert.Contains("[dialog] \"You have completed Forklift Certification.\" [OK]", s[8]);
                 Assert.Contains("[CategoryActivity]", s[9]);
-                Assert.Contains("LOG alice S1: OpenSeries\nLOG alice V1: OpenMedia\nLOG alice V1: CloseMedia\nLOG alice V1: Accepted\nLOG alice S1: series index 1\n", server.Log.Replace("\r", ""));
-                Assert.Contains("LOG alice E2: exam completed\nLOG alice S1: series index 2\nLOG alice S1: series completed\nLOG alice S1: CloseSeries\n", server.Log.Replace("\r", ""));
+                Assert.Contains("LOG alice S1: OpenSeries\nLOG alice V1: OpenMedia\nLOG alice V1: CloseMedia\nLOG alice V1: Accepted\nLOG alice S1: series index 1\n", server.Log);
+                Assert.Contains("LOG alice E2: exam completed\nLOG alice S1: series index 2\nLOG alice S1: series completed\nLOG alice S1: CloseSeries\n", server.Log);
             }
         }
 

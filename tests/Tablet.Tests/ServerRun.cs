@@ -50,7 +50,7 @@ namespace Tablet.Tests
             get
             {
                 Thread.Sleep(200);
-                lock (log) return log.ToString();
+                lock (log) return log.ToString().Replace("\r", "");
             }
         }
 
