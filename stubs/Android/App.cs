@@ -85,16 +85,16 @@ namespace Android.App
 
         public void Dispose() { }
 
-        internal void Press(string text)
+        // The button's handler, which also dismisses the dialog; an error when it has no such button.
+        internal Action Button(string text)
         {
-            foreach (var b in Buttons)
-                if (string.Equals(b.Key, text, StringComparison.OrdinalIgnoreCase))
-                {
-                    if (b.Value != null) b.Value(this, new DialogClickEventArgs(Buttons.IndexOf(b)));
-                    Dismiss();
-                    return;
-                }
-            throw new Exception("no button " + text);
+            int which = Buttons.FindIndex(b => string.Equals(b.Key, text, StringComparison.OrdinalIgnoreCase));
+            if (which < 0) throw new Exception("no button " + text);
+            return () =>
+            {
+                if (Buttons[which].Value != null) Buttons[which].Value(this, new DialogClickEventArgs(which));
+                Dismiss();
+            };
         }
 
         internal void Describe(StringBuilder sb)

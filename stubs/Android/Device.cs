@@ -102,7 +102,7 @@ namespace Android.Runtime
                 case "press":
                     Dialog top = Top == null ? null : Dialogs.LastOrDefault(d => d.Owner == Top);
                     if (top == null) throw new Exception("no dialog");
-                    Run(() => top.Press(line.Substring(6)));
+                    Run(top.Button(line.Substring(6)));
                     break;
                 case "back":
                     Dialog shown = Top == null ? null : Dialogs.LastOrDefault(d => d.Owner == Top);
