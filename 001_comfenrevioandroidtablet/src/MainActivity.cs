@@ -239,6 +239,7 @@ namespace com.fenrevio.android.tablet
                 if (!ValidLogin())
                 {
                     InvalidLogin();
+                    return;
                 }
 
                 LoadScreen();

@@ -59,11 +59,16 @@ namespace Tablet.Tests
         }
 
         [Fact]
-        public void AUserWhomTheServerRefusesGetsInvalidLogin()
+        public void AUserWhomTheServerRefusesGetsInvalidLoginAtStartAndAfterRegistering()
         {
             using (var server = new ServerRun())
             {
                 string screen = new DeviceRun(server, "carol", "expired").Run("quit")[0];
+                Assert.Contains("[dialog] title=\"Invalid Login\" \"Please Check the Settings\"", screen);
+                Assert.DoesNotContain("#rowLayout", screen);
+                var device = new DeviceRun { ControllerUrl = server.ControllerUrl };
+                screen = device.Run("type txtEmail retired@example.com", "type txtKey 9999", "click btnSave").Last();
+                Assert.Contains("[MainActivity]", screen);
                 Assert.Contains("[dialog] title=\"Invalid Login\" \"Please Check the Settings\"", screen);
                 Assert.DoesNotContain("#rowLayout", screen);
             }
