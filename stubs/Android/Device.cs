@@ -183,7 +183,7 @@ namespace Android.Runtime
         }
 
         // Runs posted work until nothing is queued and no background thread is left; a thread that
-        // keeps running (a polling loop) is waited on for two quiet seconds only.
+        // keeps running (a polling loop) is waited on for three quiet seconds only.
         static void RunUntilIdle()
         {
             Stopwatch quiet = Stopwatch.StartNew();
@@ -191,7 +191,7 @@ namespace Android.Runtime
             {
                 Action action;
                 if (queue.TryTake(out action, 20)) { Run(action); quiet.Restart(); continue; }
-                if (Volatile.Read(ref liveThreads) == 0 || quiet.ElapsedMilliseconds > 2000) return;
+                if ((Volatile.Read(ref liveThreads) == 0 && queue.Count == 0) || quiet.ElapsedMilliseconds > 3000) return;
             }
         }
 
