@@ -91,8 +91,10 @@ namespace Android.Runtime
                     Run(() => v.PerformClick());
                     break;
                 case "item":
-                    View row = Find<ListView>(arg).Row(int.Parse(w[2]));
-                    Run(() => ((ListView)row.Parent).Tap(row));
+                    ListView list = Find<ListView>(arg);
+                    int position = int.Parse(w[2]);
+                    View row = list.Row(position);
+                    Run(() => list.Tap(row, position));
                     break;
                 case "check":
                     RadioButton[] radios = Find<RadioGroup>(arg).Children.OfType<RadioButton>().ToArray();
@@ -100,17 +102,17 @@ namespace Android.Runtime
                     Run(() => radio.Checked = true);
                     break;
                 case "press":
-                    Dialog top = Top == null ? null : Dialogs.LastOrDefault(d => d.Owner == Top);
+                    Dialog top = TopDialog;
                     if (top == null) throw new Exception("no dialog");
                     Run(top.Button(line.Substring(6)));
                     break;
                 case "back":
-                    Dialog shown = Top == null ? null : Dialogs.LastOrDefault(d => d.Owner == Top);
+                    Dialog shown = TopDialog;
                     if (shown != null) { if (shown.Cancelable) shown.Dismiss(); }
                     else Run(Top.OnBackPressed);
                     break;
                 case "complete":
-                    MediaPlayer mp = Players.LastOrDefault(p => p.IsPlaying);
+                    MediaPlayer mp = Players.LastOrDefault(p => p.Context == Top && p.IsPlaying);
                     if (mp == null) throw new Exception("nothing is playing");
                     Run(mp.Complete);
                     break;
@@ -132,6 +134,8 @@ namespace Android.Runtime
         }
 
         internal static Activity Top { get { return Stack.LastOrDefault(); } }
+
+        static Dialog TopDialog { get { return Dialogs.LastOrDefault(d => d.Owner == Top); } }
 
         static T Find<T>(string idName) where T : View
         {
@@ -227,6 +231,7 @@ namespace Android.Runtime
             {
                 Stack.Remove(activity);
                 Dialogs.RemoveAll(d => d.Owner == activity);
+                Players.RemoveAll(p => p.Context == activity);
                 activity.OnDestroy();
                 Activity caller = activity.Caller;
                 if (caller != null && !caller.Finishing && activity.RequestCode >= 0)

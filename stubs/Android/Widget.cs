@@ -207,9 +207,8 @@ namespace Android.Widget
             return rows[position];
         }
 
-        internal void Tap(View row)
+        internal void Tap(View row, int position)
         {
-            int position = rows.IndexOf(row);
             if (row.HasClick) row.PerformClick();
             else if (ItemClick != null) ItemClick(this, new ItemClickEventArgs(this, row, position, adapter.GetItemId(position)));
         }

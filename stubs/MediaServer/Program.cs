@@ -86,12 +86,8 @@ public class MediaService(Data data)
     readonly Dictionary<string, string> answers = new();
     readonly HashSet<string> completed = new();
 
-    UserData Known(CUser user)
-    {
-        UserData found = data.Users.FirstOrDefault(u => u.UserName == user?.UserName && u.Password == user?.Password);
-        if (found == null) throw new FaultException("Unknown user");
-        return found;
-    }
+    UserData Match(CUser user) => data.Users.FirstOrDefault(u => u.UserName == user?.UserName && u.Password == user?.Password);
+    UserData Known(CUser user) => Match(user) ?? throw new FaultException("Unknown user");
 
     CMedia Media(MediaData m) => new CMedia
     {
@@ -107,7 +103,7 @@ public class MediaService(Data data)
     [OperationContract]
     public CUser Authenticate(CUser user)
     {
-        UserData found = data.Users.FirstOrDefault(u => u.UserName == user?.UserName && u.Password == user?.Password);
+        UserData found = Match(user);
         if (found == null) return new CUser { UserName = user?.UserName, Password = user?.Password, Device = user?.Device, AccountID = "", UserGID = "" };
         return new CUser { UserName = found.UserName, Password = found.Password, Device = user.Device, AccountID = found.AccountID, UserGID = found.UserGID };
     }
