@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.App;
@@ -114,19 +115,19 @@ namespace com.fenrevio.android.objects {
 					    XmlElement n = el["HeaderText"];
 					    txtHeaderText.Text = n ["Text"].InnerText;
 					    txtHeaderText.SetTextColor (Color.ParseColor(n ["TextColor"].InnerText));
-                        float.Parse(n["TextSize"].InnerText);
+                        float.Parse(n["TextSize"].InnerText, CultureInfo.InvariantCulture);
                         txtHeaderText.SetTextSize(ComplexUnitType.Dip, GetSize(n["TextSize"].InnerText));
 
 					    XmlElement v = el["ViewText"];
 					    txtViewText.Text = v ["Text"].InnerText;
 					    txtViewText.SetTextColor (Color.ParseColor(v ["TextColor"].InnerText));
-                        float.Parse(v["TextSize"].InnerText);
+                        float.Parse(v["TextSize"].InnerText, CultureInfo.InvariantCulture);
                         txtViewText.SetTextSize(ComplexUnitType.Dip, GetSize(v["TextSize"].InnerText));
 
 					    if (txtTitle != null) {
 						    XmlElement vt = el["ViewText"];
 						    txtTitle.SetTextColor (Color.ParseColor(vt ["TextColor"].InnerText));
-                            float.Parse(vt["TextSize"].InnerText);
+                            float.Parse(vt["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtTitle.SetTextSize(ComplexUnitType.Dip, GetSize(vt["TextSize"].InnerText));
 					    }
 				    }	
@@ -147,19 +148,19 @@ namespace com.fenrevio.android.objects {
 					    XmlElement n = el["HeaderText"];
 					    txtHeaderText.Text = n ["Text"].InnerText;
 					    txtHeaderText.SetTextColor (Color.ParseColor(n ["TextColor"].InnerText));
-                        float.Parse(n["TextSize"].InnerText);
+                        float.Parse(n["TextSize"].InnerText, CultureInfo.InvariantCulture);
                         txtHeaderText.SetTextSize(ComplexUnitType.Dip, GetSize(n["TextSize"].InnerText));
 
 					    XmlElement v = el["ViewText"];
 					    txtViewText.Text = v ["Text"].InnerText;
 					    txtViewText.SetTextColor (Color.ParseColor(v ["TextColor"].InnerText));
-                        float.Parse(v["TextSize"].InnerText);
+                        float.Parse(v["TextSize"].InnerText, CultureInfo.InvariantCulture);
 					    txtViewText.SetTextSize(ComplexUnitType.Dip, GetSize(v["TextSize"].InnerText));
 
 					    if (txtTitle != null) {
 						    XmlElement vt = el["ViewText"];
 						    txtTitle.SetTextColor (Color.ParseColor(vt ["TextColor"].InnerText));
-                            float.Parse(vt["TextSize"].InnerText);
+                            float.Parse(vt["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtTitle.SetTextSize(ComplexUnitType.Dip, GetSize(vt["TextSize"].InnerText));
 					    }
 				    }	
@@ -183,19 +184,19 @@ namespace com.fenrevio.android.objects {
 					    XmlElement n = el["HeaderText"];
 					    txtHeaderText.Text = n ["Text"].InnerText;
 					    txtHeaderText.SetTextColor (Color.ParseColor(n ["TextColor"].InnerText));
-                        float.Parse(n["TextSize"].InnerText);
+                        float.Parse(n["TextSize"].InnerText, CultureInfo.InvariantCulture);
                         txtHeaderText.SetTextSize(ComplexUnitType.Dip, GetSize(n["TextSize"].InnerText));
 
 					    XmlElement v = el["ViewText"];
 					    txtViewText.Text = v ["Text"].InnerText;
 					    txtViewText.SetTextColor (Color.ParseColor(v ["TextColor"].InnerText));
-                        float.Parse(v["TextSize"].InnerText);
+                        float.Parse(v["TextSize"].InnerText, CultureInfo.InvariantCulture);
                         txtViewText.SetTextSize(ComplexUnitType.Dip, GetSize(v["TextSize"].InnerText));
 
 					    if (txtTitle != null) {
 						    XmlElement vt = el["ViewText"];
 						    txtTitle.SetTextColor (Color.ParseColor(vt ["TextColor"].InnerText));
-                            float.Parse(vt["TextSize"].InnerText);
+                            float.Parse(vt["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtTitle.SetTextSize(ComplexUnitType.Dip, GetSize(vt["TextSize"].InnerText));
 					    }
 				    }	
@@ -212,7 +213,7 @@ namespace com.fenrevio.android.objects {
             string DensityDpi = Metrics.DensityDpi.ToString();
 			float Ydpi = Metrics.Ydpi;
 
-            float fontsize = float.Parse(ptSize) * 160f / 72f;
+            float fontsize = float.Parse(ptSize, CultureInfo.InvariantCulture) * 160f / 72f;
 
             return fontsize;
 		}
@@ -226,7 +227,7 @@ namespace com.fenrevio.android.objects {
                     {
                         XmlElement v = el["ViewText"];
                         txtFieldLabel.SetTextColor(Color.ParseColor(v["TextColor"].InnerText));
-                        float.Parse(v["TextSize"].InnerText);
+                        float.Parse(v["TextSize"].InnerText, CultureInfo.InvariantCulture);
                         txtFieldLabel.SetTextSize(ComplexUnitType.Dip, GetSize(v["TextSize"].InnerText));
                     }
                 }
@@ -247,11 +248,11 @@ namespace com.fenrevio.android.objects {
 					    if (Question != null) {
                             txtText.SetBackgroundColor(Color.ParseColor(Question["BackgroundColor"].InnerText));
 						    txtText.SetTextColor (Color.ParseColor(Question ["TextColor"].InnerText));
-                            float.Parse(Question["TextSize"].InnerText);
+                            float.Parse(Question["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtText.SetTextSize(ComplexUnitType.Dip, GetSize(Question["TextSize"].InnerText));
 					    } else {
 						    txtText.SetTextColor (Color.ParseColor(el ["TextColor"].InnerText));
-                            float.Parse(el["TextSize"].InnerText);
+                            float.Parse(el["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtText.SetTextSize(ComplexUnitType.Dip, GetSize(el["TextSize"].InnerText));
 					    }
 				    }	
@@ -272,18 +273,18 @@ namespace com.fenrevio.android.objects {
                         XmlElement HeaderText = el["HeaderText"];
                         txtText2.SetBackgroundColor(Color.ParseColor(HeaderText["BackgroundColor"].InnerText));
                         txtText2.SetTextColor(Color.ParseColor(HeaderText["TextColor"].InnerText));
-                        float.Parse(HeaderText["TextSize"].InnerText);
+                        float.Parse(HeaderText["TextSize"].InnerText, CultureInfo.InvariantCulture);
                         txtText2.SetTextSize(ComplexUnitType.Dip, GetSize(HeaderText["TextSize"].InnerText));
 					
 					    XmlElement Question = el["Question"];
 					    if (Question != null) {
                             txtText.SetBackgroundColor(Color.ParseColor(Question["BackgroundColor"].InnerText));
 						    txtText.SetTextColor (Color.ParseColor(Question ["TextColor"].InnerText));
-                            float.Parse(Question["TextSize"].InnerText);
+                            float.Parse(Question["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtText.SetTextSize(ComplexUnitType.Dip, GetSize(Question["TextSize"].InnerText));
 					    } else {
 						    txtText.SetTextColor (Color.ParseColor(el ["TextColor"].InnerText));
-                            float.Parse(el["TextSize"].InnerText);
+                            float.Parse(el["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtText.SetTextSize(ComplexUnitType.Dip, GetSize(el["TextSize"].InnerText));
 					    }
 				    }	
@@ -304,7 +305,7 @@ namespace com.fenrevio.android.objects {
 					    if (Answers != null) {
 						    rdoGroup.SetBackgroundColor (Color.ParseColor (Answers ["BackgroundColor"].InnerText));
 						    rdoItem.SetTextColor (Color.ParseColor(Answers ["TextColor"].InnerText));
-                            float.Parse(Answers["TextSize"].InnerText);
+                            float.Parse(Answers["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             rdoItem.SetTextSize(ComplexUnitType.Dip, GetSize(Answers["TextSize"].InnerText));
 					    }
 				    }	
@@ -325,7 +326,7 @@ namespace com.fenrevio.android.objects {
 					    if (Answers != null) {
 						    rdoGroup.SetBackgroundColor (Color.ParseColor (Answers ["BackgroundColor"].InnerText));
 						    txtItem.SetTextColor (Color.ParseColor(Answers ["TextColor"].InnerText));
-                            float.Parse(Answers["TextSize"].InnerText);
+                            float.Parse(Answers["TextSize"].InnerText, CultureInfo.InvariantCulture);
                             txtItem.SetTextSize(ComplexUnitType.Dip, GetSize(Answers["TextSize"].InnerText));
 					    }
 				    }	
