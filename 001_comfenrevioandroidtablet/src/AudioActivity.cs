@@ -190,7 +190,8 @@ namespace com.fenrevio.android.tablet
 				}
 				catch { }
 			}
-			mediaPlayer.Release();
+			if (mediaPlayer != null)
+				mediaPlayer.Release();
 
 			base.OnDestroy();
 			Finish();
@@ -210,7 +211,8 @@ namespace com.fenrevio.android.tablet
 
 				if (bRequireAccept)
 				{
-					mediaPlayer.Stop();
+					if (mediaPlayer != null)
+						mediaPlayer.Stop();
 
 					string title = "";
 					string message = "";
@@ -309,7 +311,7 @@ namespace com.fenrevio.android.tablet
 		{
 			try
 			{
-				RunOnUiThread(() => PlaySong(audioURL));
+				PlaySong(audioURL);
 			}
 			catch (System.Exception)
 			{
@@ -327,7 +329,8 @@ namespace com.fenrevio.android.tablet
 			btnPause.Enabled = false;
 			btnStop.Enabled = false;
 
-			mediaPlayer.Stop();
+			mediaPlayer.Pause();
+			mediaPlayer.SeekTo(0);
 		}
 		void btnPause_Click(object sender, EventArgs e)
 		{
@@ -401,28 +404,36 @@ namespace com.fenrevio.android.tablet
 				}
 				catch (System.Exception)
 				{
+					throw;
 				}
 			}
 			catch
 			{
-				pbarDialog.Dismiss();
-				string title = "";
-				string message = "";
-				CGlobals.GetSkinMessage("General", "LostConnection", ref title, ref message);
-
-				AlertDialog.Builder alert = new AlertDialog.Builder(this);
-				alert.SetMessage(message);
-				alert.SetPositiveButton("OK", (sender, args) =>
+				RunOnUiThread(() =>
 				{
-					OKPressed();
+					pbarDialog.Dismiss();
+					string title = "";
+					string message = "";
+					CGlobals.GetSkinMessage("General", "LostConnection", ref title, ref message);
+
+					AlertDialog.Builder alert = new AlertDialog.Builder(this);
+					alert.SetMessage(message);
+					alert.SetPositiveButton("OK", (sender, args) =>
+					{
+						OKPressed();
+					});
+					Dialog dlg = alert.Create();
+					dlg.Show();
 				});
-				Dialog dlg = alert.Create();
-				dlg.Show();
+				return;
 			}
 
-			btnPlay.Enabled = false;
-			btnPause.Enabled = true;
-			btnStop.Enabled = true;
+			RunOnUiThread(() =>
+			{
+				btnPlay.Enabled = false;
+				btnPause.Enabled = true;
+				btnStop.Enabled = true;
+			});
 		}
 
 		public void OnPrepared(MediaPlayer arg0)

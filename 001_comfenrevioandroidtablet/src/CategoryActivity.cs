@@ -169,7 +169,15 @@ namespace com.fenrevio.android.tablet
         {
             var mediaID = currentMedia;
             CDatabase _db = new CDatabase();
-            _db.LogMediaAction(currentMedia, "CloseMedia");
+            try
+            {
+                _db.LogMediaAction(currentMedia, "CloseMedia");
+            }
+            catch
+            {
+                handler.SendEmptyMessage(1);
+                return;
+            }
 
 
             if (requestCode == 1)
@@ -197,15 +205,29 @@ namespace com.fenrevio.android.tablet
 
         private void AcceptView(string mediaID)
         {
-            _db = new CDatabase();
-            _db.LogMediaAcceptance(mediaID, true);
+            try
+            {
+                _db = new CDatabase();
+                _db.LogMediaAcceptance(mediaID, true);
+            }
+            catch
+            {
+                handler.SendEmptyMessage(1);
+            }
 
             dlgAccept.Dismiss();
         }
         private void DeclineView(string mediaID)
         {
-            _db = new CDatabase();
-            _db.LogMediaAcceptance(mediaID, false);
+            try
+            {
+                _db = new CDatabase();
+                _db.LogMediaAcceptance(mediaID, false);
+            }
+            catch
+            {
+                handler.SendEmptyMessage(1);
+            }
 
             dlgAccept.Dismiss();
         }

@@ -70,7 +70,6 @@ namespace com.fenrevio.android.tablet
 			_db = new CDatabase ();
 
 
-			if (bundle == null) 
 			{
 				btnPrev.Enabled = false;
 				examQuestionMediaID = Intent.Extras.GetString ("examQuestionMediaID");
@@ -470,9 +469,12 @@ namespace com.fenrevio.android.tablet
 				}
 				else
 				{
-					if(questions.Count - 1 <  currentQuestionIndex)
+					lock(questions)
 					{
-						questions.Add(_db.GetQuestion(questionList[currentQuestionIndex]));
+						while(questions.Count - 1 <  currentQuestionIndex)
+						{
+							questions.Add(_db.GetQuestion(questionList[questions.Count]));
+						}
 					}
 				}
 
@@ -670,6 +672,10 @@ namespace com.fenrevio.android.tablet
 				string answerId = ((RadioButton)sender).Tag.ToString ();			
 				
 				try {
+					List<string> answers = new List<string>();
+					answers.Add(answerId);
+					_db = new CDatabase();
+					_db.SaveUserAnswer(questions[currentQuestionIndex].ExamQuestionID, answers);
 
 					for(int i = 0; i < userAnswers.Count; i++)
 					{
@@ -703,10 +709,6 @@ namespace com.fenrevio.android.tablet
 						btnDone.Enabled = false;
 					}
 
-					List<string> answers = new List<string>();
-					answers.Add(answerId);
-					_db = new CDatabase();
-					_db.SaveUserAnswer(questions[currentQuestionIndex].ExamQuestionID, answers);
 					
 					for (int i = 0; i < rdoAnswers.ChildCount; i++) {
 						if (rdoAnswers.GetChildAt(i) is RadioButton) {

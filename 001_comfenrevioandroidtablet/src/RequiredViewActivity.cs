@@ -255,7 +255,15 @@ namespace com.fenrevio.android.tablet
             string mediaID = currentMedia;
 
             CDatabase db = new CDatabase();
-            db.LogMediaAction(currentMedia, "CloseMedia");
+            try
+            {
+                db.LogMediaAction(currentMedia, "CloseMedia");
+            }
+            catch
+            {
+                LostConnection();
+                return;
+            }
 
             if (requestCode == 1)
             {
@@ -277,16 +285,30 @@ namespace com.fenrevio.android.tablet
 
         private void AcceptView(string mediaID)
         {
-            this._db = new CDatabase();
-            this._db.LogMediaAcceptance(mediaID, true);
+            try
+            {
+                this._db = new CDatabase();
+                this._db.LogMediaAcceptance(mediaID, true);
+            }
+            catch
+            {
+                LostConnection();
+            }
 
             this.dlgAccept.Dismiss();
         }
 
         private void DeclineView(string mediaID)
         {
-            this._db = new CDatabase();
-            this._db.LogMediaAcceptance(mediaID, false);
+            try
+            {
+                this._db = new CDatabase();
+                this._db.LogMediaAcceptance(mediaID, false);
+            }
+            catch
+            {
+                LostConnection();
+            }
 
             this.dlgAccept.Dismiss();
         }

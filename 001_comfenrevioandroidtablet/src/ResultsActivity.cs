@@ -212,7 +212,15 @@ namespace com.fenrevio.android.tablet
         {
             string mediaID = currentMedia;
             CDatabase _db = new CDatabase();
-            _db.LogMediaAction(currentMedia, "CloseMedia");
+            try
+            {
+                _db.LogMediaAction(currentMedia, "CloseMedia");
+            }
+            catch
+            {
+                LostConnection();
+                return;
+            }
             if (requestCode == 1)
             {
                 string title = "";
@@ -230,14 +238,28 @@ namespace com.fenrevio.android.tablet
         }
         private void AcceptView(string mediaID)
         {
-            _db = new CDatabase();
-            _db.LogMediaAcceptance(mediaID, true);
+            try
+            {
+                _db = new CDatabase();
+                _db.LogMediaAcceptance(mediaID, true);
+            }
+            catch
+            {
+                LostConnection();
+            }
             dlgAccept.Dismiss();
         }
         private void DeclineView(string mediaID)
         {
-            _db = new CDatabase();
-            _db.LogMediaAcceptance(mediaID, false);
+            try
+            {
+                _db = new CDatabase();
+                _db.LogMediaAcceptance(mediaID, false);
+            }
+            catch
+            {
+                LostConnection();
+            }
             dlgAccept.Dismiss();
         }
         AlertDialog dlgAccept;

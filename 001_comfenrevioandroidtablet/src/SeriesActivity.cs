@@ -93,11 +93,11 @@ namespace com.fenrevio.android.tablet
                     message.SetPositiveButton("OK", (sender, args) => { OKPressed(); });
                     message.Create().Show();
                 }
-
-                handler = new Handler(HandlerHandleMessage);
-                pbarDialog = ProgressDialog.Show(this, "", "Loading...", true, true);
-                new Java.Lang.Thread(this).Start();
             }
+
+            handler = new Handler(HandlerHandleMessage);
+            pbarDialog = ProgressDialog.Show(this, "", "Loading...", true, true);
+            new Java.Lang.Thread(this).Start();
         }
 
         private void OKPressed()

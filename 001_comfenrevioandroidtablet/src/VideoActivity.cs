@@ -83,6 +83,12 @@ namespace com.fenrevio.android.tablet
             this.Finish();
         }
 
+        protected override void OnDestroy()
+        {
+            bDone = true;
+            base.OnDestroy();
+        }
+
         public override void OnBackPressed()
         {
             bDone = true;
@@ -93,7 +99,8 @@ namespace com.fenrevio.android.tablet
                 _db.LogMediaAction(mediaID, "CloseMedia");
                 if (bRequireAccept)
                 {
-                    mp.Stop();
+                    if (mp != null)
+                        mp.Stop();
                     string title = "";
                     string msg = "";
                     CGlobals.GetSkinMessage("Video", "Accept", ref title, ref msg);

@@ -1,5 +1,6 @@
 // Stand-in for Android.Media of Mono.Android: a MediaPlayer that fetches its URI over HTTP and
-// plays for as many seconds as the file has bytes, or until the device's `complete` command.
+// plays for as many seconds as the file has bytes, or until the device's `complete` command. As on
+// Android, a stopped player must be prepared again: Start after Stop leaves it silent.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -18,6 +19,7 @@ namespace Android.Media
         internal Context Context;
         int duration, position;
         DateTime startedAt;
+        bool stopped;
         IOnPreparedListener prepared;
         IOnCompletionListener completion;
         IOnBufferingUpdateListener buffering;
@@ -56,7 +58,7 @@ namespace Android.Media
 
         public void Start()
         {
-            if (IsPlaying) return;
+            if (IsPlaying || stopped) return;
             startedAt = DateTime.Now;
             IsPlaying = true;
         }
@@ -69,6 +71,7 @@ namespace Android.Media
 
         public void Stop()
         {
+            stopped = true;
             IsPlaying = false;
             position = 0;
         }

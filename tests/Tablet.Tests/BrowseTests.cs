@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Tablet.Tests
@@ -57,6 +58,22 @@ namespace Tablet.Tests
                 Assert.Contains("[AudioActivity]", s[2]);
                 Assert.Contains("TextView #txtCaption \"Welcome to the team.\\nPlease listen to the end.\"", s[2]);
             }
+        }
+
+        [Fact]
+        public void AConnectionLostWhileADocumentIsOpenOrAwaitsAcceptanceIsShown()
+        {
+            string lost = "[dialog] \"Lost Connection To Server\" [OK]";
+            Assert.Contains(lost, LastScreen("item lstMenu 0", "item lstResults 0", DeviceRun.ServerStops, "back"));
+            Assert.Contains(lost, LastScreen("item lstMenu 0", "item lstResults 0", "back", DeviceRun.ServerStops, "press Accept"));
+            Assert.Contains(lost, LastScreen("item lstMenu 3", "type txtSearchTitle checklist", "click btnSearch", "item lstResults 0", DeviceRun.ServerStops, "back"));
+            Assert.Contains(lost, LastScreen("item lstMenu 1", "item lstCategory 1", DeviceRun.ServerStops, "back"));
+        }
+
+        static string LastScreen(params string[] commands)
+        {
+            using (var server = new ServerRun())
+                return new DeviceRun(server).Run(commands).Last();
         }
 
         [Fact]

@@ -9,7 +9,7 @@ namespace Tablet.Tests
         {
             using (var server = new ServerRun())
             {
-                var s = new DeviceRun(server).Run("item lstMenu 0", "item lstResults 1", "click btnPause", "click btnPlay", "click btnStop", "back", "press Accept");
+                var s = new DeviceRun(server).Run("item lstMenu 0", "item lstResults 1", "click btnPause", "click btnPlay", "click btnStop", "click btnPlay", "back", "press Accept");
                 string images = "http://127.0.0.1:" + server.Port + "/Images/100/";
                 Assert.Contains("TextView #txtTitle \"Welcome Message\"", s[2]);
                 Assert.Contains("ImageButton #btnPlay src=" + images + "play.png disabled\n  ImageButton #btnPause src=" + images + "pause.png\n  ImageButton #btnStop src=" + images + "stop.png\n", s[2]);
@@ -19,8 +19,9 @@ namespace Tablet.Tests
                 Assert.Contains("[media] not playing at", s[3]);
                 Assert.Contains("[media] playing at", s[4]);
                 Assert.Contains("#btnPause src=" + images + "pause.png disabled\n  ImageButton #btnStop src=" + images + "stop.png disabled\n", s[5]);
-                Assert.Contains("[dialog] \"I have read and understood this material.\" [Accept] [Decline]", s[6]);
-                Assert.Contains("[RequiredViewActivity]", s[7]);
+                Assert.Contains("[media] playing at", s[6]);
+                Assert.Contains("[dialog] \"I have read and understood this material.\" [Accept] [Decline]", s[7]);
+                Assert.Contains("[RequiredViewActivity]", s[8]);
                 Assert.Contains("LOG alice A1: OpenMedia\nLOG alice A1: CloseMedia\nLOG alice A1: Accepted\n", server.Log);
             }
         }
@@ -40,11 +41,24 @@ namespace Tablet.Tests
         }
 
         [Fact]
+        public void AudioWhoseFileCannotBeHadShowsTheErrorAndGoesBack()
+        {
+            using (var server = new ServerRun())
+            {
+                var s = new DeviceRun(server).Run("item lstMenu 2", "item lstCategory 5", "press OK");
+                Assert.Contains("TextView #txtTitle \"Missing Audio\"", s[2]);
+                Assert.Contains("[dialog] \"Lost Connection To Server\" [OK]", s[2]);
+                Assert.DoesNotContain("Loading...", s[2]);
+                Assert.Contains("[CategoryActivity]", s[3]);
+            }
+        }
+
+        [Fact]
         public void VideoPlaysToItsEndAndGoesBack()
         {
             using (var server = new ServerRun())
             {
-                var s = new DeviceRun(server).Run("item lstMenu 2", "item lstCategory 2", "power off", "power on", "complete", "item lstCategory 3", "press OK");
+                var s = new DeviceRun(server).Run("item lstMenu 2", "item lstCategory 2", "power off", "power on", "complete", "item lstCategory 3", "press OK", "press Accept");
                 Assert.Contains("[VideoActivity]", s[2]);
                 Assert.Contains("VideoView #videoView1 uri=http://127.0.0.1:" + server.Port + "/Medias/100/video/V2_launch.mp4 playing", s[2]);
                 Assert.DoesNotContain("[dialog]", s[2]);
@@ -52,8 +66,9 @@ namespace Tablet.Tests
                 Assert.Contains("broadcast android.intent.action.SCREEN_ON to ScreenReceiver", s[4]);
                 Assert.Contains("[CategoryActivity]", s[5]);
                 Assert.Contains("[dialog] \"Can't play this video.\" [OK]", s[6]);
-                Assert.Contains("[CategoryActivity]", s[7]);
-                Assert.Contains("LOG alice V2: OpenMedia\nLOG alice V2: CloseMedia\nLOG alice V3: OpenMedia\nLOG alice V3: CloseMedia\n", server.Log);
+                Assert.Contains("[dialog] \"I have read and understood this material.\" [Accept] [Decline]", s[7]);
+                Assert.Contains("[CategoryActivity]", s[8]);
+                Assert.Contains("LOG alice V2: OpenMedia\nLOG alice V2: CloseMedia\nLOG alice V3: OpenMedia\nLOG alice V3: CloseMedia\nLOG alice V3: Accepted\n", server.Log);
             }
         }
 

@@ -54,9 +54,15 @@ namespace Tablet.Tests
             }
         }
 
+        // The connection drops: the server ends, and every later call to it is refused.
+        public void Stop()
+        {
+            try { process.Kill(); process.WaitForExit(); } catch (InvalidOperationException) { }
+        }
+
         public void Dispose()
         {
-            try { process.Kill(); } catch (InvalidOperationException) { }
+            Stop();
             process.Dispose();
         }
     }
