@@ -349,6 +349,7 @@ namespace com.fenrevio.android.tablet
 			else
 			{
 				PlaySong(audioURL);
+				return;
 			}
 			btnPlay.Enabled = false;
 			btnPause.Enabled = true;
@@ -411,6 +412,8 @@ namespace com.fenrevio.android.tablet
 			{
 				RunOnUiThread(() =>
 				{
+					btnPause.Enabled = false;
+					btnStop.Enabled = false;
 					pbarDialog.Dismiss();
 					string title = "";
 					string message = "";

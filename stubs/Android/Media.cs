@@ -41,11 +41,6 @@ namespace Android.Media
             catch (Exception) { return null; }
             MediaPlayer mp = new MediaPlayer { Context = context, duration = data.Length * 1000 };
             Device.Players.Add(mp);
-            Device.Post(() =>
-            {
-                if (mp.buffering != null) mp.buffering.OnBufferingUpdate(mp, 100);
-                if (mp.prepared != null) mp.prepared.OnPrepared(mp);
-            });
             return mp;
         }
 
@@ -61,6 +56,12 @@ namespace Android.Media
             if (IsPlaying || stopped) return;
             startedAt = DateTime.Now;
             IsPlaying = true;
+            // Playing streams the file: its listeners hear buffering (all of it at once) and prepared.
+            Device.Post(() =>
+            {
+                if (buffering != null) buffering.OnBufferingUpdate(this, 100);
+                if (prepared != null) prepared.OnPrepared(this);
+            });
         }
 
         public void Pause()

@@ -45,11 +45,14 @@ namespace Tablet.Tests
         {
             using (var server = new ServerRun())
             {
-                var s = new DeviceRun(server).Run("item lstMenu 2", "item lstCategory 5", "press OK");
+                var s = new DeviceRun(server).Run("item lstMenu 2", "item lstCategory 5", "back", "click btnPlay", "press OK");
                 Assert.Contains("TextView #txtTitle \"Missing Audio\"", s[2]);
                 Assert.Contains("[dialog] \"Lost Connection To Server\" [OK]", s[2]);
+                Assert.Contains("pause.png disabled\n  ImageButton #btnStop src=http://127.0.0.1:" + server.Port + "/Images/100/stop.png disabled\n", s[2]);
                 Assert.DoesNotContain("Loading...", s[2]);
-                Assert.Contains("[CategoryActivity]", s[3]);
+                Assert.Contains("[dialog] \"Lost Connection To Server\" [OK]", s[4]);
+                Assert.Contains("pause.png disabled\n  ImageButton #btnStop src=http://127.0.0.1:" + server.Port + "/Images/100/stop.png disabled\n", s[4]);
+                Assert.Contains("[CategoryActivity]", s[5]);
             }
         }
 
