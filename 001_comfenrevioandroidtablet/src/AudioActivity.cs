@@ -389,24 +389,17 @@ namespace com.fenrevio.android.tablet
 					mediaPlayer.Stop();
 					mediaPlayer.Reset();
 				}
-				try
-				{
-					Android.Net.Uri _uri = Android.Net.Uri.Parse(_url.Replace(" ", "%20"));
+				Android.Net.Uri _uri = Android.Net.Uri.Parse(_url.Replace(" ", "%20"));
 
-					mediaPlayer = MediaPlayer.Create(_context, _uri);
-					mediaPlayer.SetOnPreparedListener(_context);
-					mediaPlayer.SetOnCompletionListener(_context);
-					mediaPlayer.SetAudioStreamType(Android.Media.Stream.Music);
-					mediaPlayer.SetOnPreparedListener(_context);
-					mediaPlayer.SetOnBufferingUpdateListener(_context);
-					mediaPlayer.Start();
-					mediaPlayer.SetScreenOnWhilePlaying(true);
-					phoneStateListener.SetMediaPlayer(mediaPlayer);
-				}
-				catch (System.Exception)
-				{
-					throw;
-				}
+				mediaPlayer = MediaPlayer.Create(_context, _uri);
+				mediaPlayer.SetOnPreparedListener(_context);
+				mediaPlayer.SetOnCompletionListener(_context);
+				mediaPlayer.SetAudioStreamType(Android.Media.Stream.Music);
+				mediaPlayer.SetOnPreparedListener(_context);
+				mediaPlayer.SetOnBufferingUpdateListener(_context);
+				mediaPlayer.Start();
+				mediaPlayer.SetScreenOnWhilePlaying(true);
+				phoneStateListener.SetMediaPlayer(mediaPlayer);
 			}
 			catch
 			{
