@@ -299,39 +299,26 @@ namespace com.fenrevio.android.objects
         #region Exam
         public List<string> GetQuestionIDs(string mediaID)
         {
-            // This starting list is never returned. Either the service result replaces it or an
-            // exception is thrown.
-            List<string> ids = new List<string>();
-
             try
             {
-                ids = new List<string>(client.GetQuestionIDs(CGlobals.User, mediaID));
+                return new List<string>(client.GetQuestionIDs(CGlobals.User, mediaID));
             }
             catch (Exception e)
             {
                 throw new Exception();
             }
-
-            return ids;
-
         }
 
         public CExamQuestion GetQuestion(string questionID)
         {
-            // This starting instance is never returned either. The service result replaces it or
-            // the method throws.
-            CExamQuestion question = new CExamQuestion();
-            
             try
             {
-                question = client.GetQuestion(CGlobals.User, questionID);
+                return client.GetQuestion(CGlobals.User, questionID);
             }
             catch (Exception e)
             {
                 throw new Exception();
             }
-
-            return question;
         }
 
         /// <summary>
@@ -396,54 +383,38 @@ namespace com.fenrevio.android.objects
         /// </summary>
         public List<string> GetUserAnswers(string mediaID)
         {
-            List<string> answers = new List<string>();
-
             try
             {
-                answers = new List<string>(client.GetUserAnswers(CGlobals.User, mediaID));
+                return new List<string>(client.GetUserAnswers(CGlobals.User, mediaID));
             }
             catch (Exception e)
             {
                 throw new Exception();
             }
-
-            return answers;
         }
 
         public bool ExamCompleted(string mediaID)
         {
-            bool completed = false;
-
             try
             {
-                completed = client.ExamCompleted(CGlobals.User, mediaID);
+                return client.ExamCompleted(CGlobals.User, mediaID);
             }
             catch (Exception e)
             {
                 throw new Exception();
             }
-
-            return completed;
         }
 
-        /// <summary>
-        /// Returns whatever the service reports. The starting false is never returned, because a
-        /// failure throws instead.
-        /// </summary>
         public bool CanContinueAfterExam(string mediaID)
         {
-            bool completed1 = false;
-
             try
             {
-                completed1 = client.CanContinueAfterExam(CGlobals.User, mediaID);
+                return client.CanContinueAfterExam(CGlobals.User, mediaID);
             }
             catch (Exception e)
             {
                 throw new Exception();
             }
-
-            return completed1;
         }
 
         /// <summary>
@@ -452,18 +423,14 @@ namespace com.fenrevio.android.objects
         /// </summary>
         public bool ShowScore(string mediaID)
         {
-            bool completed = false;
-
             try
             {
-                completed = client.ShowScore(CGlobals.User, mediaID);
+                return client.ShowScore(CGlobals.User, mediaID);
             }
             catch (Exception e)
             {
                 throw new Exception();
             }
-
-            return completed;
         }
 
         /// <summary>

@@ -207,15 +207,7 @@ namespace com.fenrevio.android.objects {
 
 		public static float GetSize (string ptSize)
 		{
-			DisplayMetrics Metrics = Application.Context.Resources.DisplayMetrics;
-			float Scale = Metrics.ScaledDensity;
-			float Density = Metrics.Density;
-            string DensityDpi = Metrics.DensityDpi.ToString();
-			float Ydpi = Metrics.Ydpi;
-
-            float fontsize = float.Parse(ptSize, CultureInfo.InvariantCulture) * 160f / 72f;
-
-            return fontsize;
+            return float.Parse(ptSize, CultureInfo.InvariantCulture) * 160f / 72f;
 		}
         public static void GetFieldLabelSkin(string viewName, ref TextView txtFieldLabel)
         {

@@ -10,11 +10,11 @@ namespace com.fenrevio.android.objects
         #region implemented abstract members of BroadcastReceiver
         public override void OnReceive (Context context, Intent intent)
         {
-            if (intent.Action == "android.intent.action.SCREEN_ON")
+            if (intent.Action == Intent.ActionScreenOn)
             {
                 wasScreenOn = true;
             }
-            else if (intent.Action == "android.intent.action.SCREEN_OFF")
+            else if (intent.Action == Intent.ActionScreenOff)
             {
                 wasScreenOn = false;
             }

@@ -100,9 +100,6 @@ namespace Android.Util
     public class DisplayMetrics
     {
         public float Density { get; } = 1f;
-        public float ScaledDensity { get; } = 1f;
-        public int DensityDpi { get; } = 160;
-        public float Ydpi { get; } = 160f;
     }
 
     public static class Log
