@@ -120,15 +120,11 @@ namespace com.fenrevio.android.tablet
 
 			txtCaption = FindViewById<TextView>(Resource.Id.txtCaption);
 
-			ImageButton ibPlay = btnPlay;
-			ImageButton ibPause = btnPause;
-			ImageButton ibStop = btnStop;
-
 			_db = new CDatabase();
 
-			com.fenrevio.android.objects.UrlImageViewHelper.SetUrlDrawable(ibPlay, CGlobals.mainURI + "Images/" + CGlobals.User.AccountID + "/" + _db.GetAudioImage("Default Play Button"), Resource.Drawable.puaseButton);
-			com.fenrevio.android.objects.UrlImageViewHelper.SetUrlDrawable(ibPause, CGlobals.mainURI + "Images/" + CGlobals.User.AccountID + "/" + _db.GetAudioImage("Default Pause Button"), Resource.Drawable.puaseButton);
-			com.fenrevio.android.objects.UrlImageViewHelper.SetUrlDrawable(ibStop, CGlobals.mainURI + "Images/" + CGlobals.User.AccountID + "/" + _db.GetAudioImage("Default Stop Button"), Resource.Drawable.puaseButton);
+			com.fenrevio.android.objects.UrlImageViewHelper.SetUrlDrawable(btnPlay, CGlobals.mainURI + "Images/" + CGlobals.User.AccountID + "/" + _db.GetAudioImage("Default Play Button"), Resource.Drawable.puaseButton);
+			com.fenrevio.android.objects.UrlImageViewHelper.SetUrlDrawable(btnPause, CGlobals.mainURI + "Images/" + CGlobals.User.AccountID + "/" + _db.GetAudioImage("Default Pause Button"), Resource.Drawable.puaseButton);
+			com.fenrevio.android.objects.UrlImageViewHelper.SetUrlDrawable(btnStop, CGlobals.mainURI + "Images/" + CGlobals.User.AccountID + "/" + _db.GetAudioImage("Default Stop Button"), Resource.Drawable.puaseButton);
 
 
 
@@ -137,7 +133,6 @@ namespace com.fenrevio.android.tablet
 			btnStop.Click += new EventHandler(btnStop_Click);
 
 			CGlobals.GetSkin("Audio", ref parentLayout, ref txtHeaderText, ref txtViewText, ref hrBar, ref txtTitle);
-			handler = new Handler(HandlerHandleMessage);
 
 			_context = this;
 
@@ -365,11 +360,8 @@ namespace com.fenrevio.android.tablet
 
 			if (mp != null && (percent <= 100))
 			{
-				float currentPosition = mediaPlayer.CurrentPosition;
-				float duration = mediaPlayer.Duration;
-
 				musicProgress.Max = 100;
-				musicProgress.Progress = (int)(((float)mp.CurrentPosition / (float)mp.Duration) * 100);
+				musicProgress.Progress = (int)(((float)mp.CurrentPosition / mp.Duration) * 100);
 				musicProgress.SecondaryProgress = percent;
 			}
 		}
@@ -395,7 +387,6 @@ namespace com.fenrevio.android.tablet
 				mediaPlayer.SetOnPreparedListener(_context);
 				mediaPlayer.SetOnCompletionListener(_context);
 				mediaPlayer.SetAudioStreamType(Android.Media.Stream.Music);
-				mediaPlayer.SetOnPreparedListener(_context);
 				mediaPlayer.SetOnBufferingUpdateListener(_context);
 				mediaPlayer.Start();
 				mediaPlayer.SetScreenOnWhilePlaying(true);

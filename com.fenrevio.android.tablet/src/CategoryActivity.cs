@@ -236,9 +236,6 @@ namespace com.fenrevio.android.tablet
         {
             _db = new CDatabase();
 
-            List<CCategory> Categories;
-            Categories = new List<CCategory>();
-            
             List<CMedia> Medias = new List<CMedia>();
 
 

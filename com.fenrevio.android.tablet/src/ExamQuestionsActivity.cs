@@ -88,7 +88,7 @@ namespace com.fenrevio.android.tablet
 						builder.SetPositiveButton ("OK", (sender, args) => 
 						                             
 						{
-							ExitExam2 ();
+							ShowScoreAndExit ();
 						});
 						dlgAccept = builder.Create ();
 						dlgAccept.Show ();
@@ -272,7 +272,7 @@ namespace com.fenrevio.android.tablet
 			Finish ();
 		}
 
-		void ExitExam2()
+		void ShowScoreAndExit()
 		{
 			if (media != null) {
 				try {
@@ -281,11 +281,9 @@ namespace com.fenrevio.android.tablet
 						Decimal percent = Math.Round ((score.ExamUserPoints / score.NumberOfQuestions) * 100, 2);
 						
 						var alert = new AlertDialog.Builder (this);
-						
-						alert = new AlertDialog.Builder (this);
 						alert.SetMessage ("Your Exam Score is: " + score.ExamUserPoints + " of " + score.NumberOfQuestions + " - " + percent.ToString () + "%");
 						alert.SetPositiveButton ("OK", (sender, args) => {
-							ExitExam3 ();
+							ExitExamCompleted ();
 								
 						});
 						
@@ -317,7 +315,7 @@ namespace com.fenrevio.android.tablet
 			
 		}
 
-		void ExitExam3()
+		void ExitExamCompleted()
 		{
 			SetResult (Result.Ok);
 			Finish ();
@@ -344,7 +342,7 @@ namespace com.fenrevio.android.tablet
 					}
 					
 					alert.SetPositiveButton ("OK", (sender2, args) => {
-						ExitExam2 ();
+						ShowScoreAndExit ();
 							
 					});
 					

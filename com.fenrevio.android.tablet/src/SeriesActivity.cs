@@ -161,7 +161,7 @@ namespace com.fenrevio.android.tablet
             if (msg.What == 0)
             {
                 LoadSeriesList();
-                if (pbarDialog != null && pbarDialog != null)
+                if (pbarDialog != null)
                 {
                     pbarDialog.Dismiss();
                     pbarDialog.Dispose();
@@ -328,11 +328,11 @@ namespace com.fenrevio.android.tablet
                 message.SetMessage(messageText);
                 message.SetPositiveButton("OK", (sender, args) => { OKPressed(); });
                 message.Create().Show();
-            };
+            }
         }
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if (resultCode != 0)
+            if (resultCode != Result.Canceled)
             {
                 try
                 {

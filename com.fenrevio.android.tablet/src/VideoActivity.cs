@@ -10,7 +10,6 @@ using Android.Net;
 using Android.Widget;
 using System.Timers;
 using System.Threading;
-using Android.Runtime;
 using com.fenrevio.android.objects;
 
 namespace com.fenrevio.android.tablet
@@ -55,10 +54,10 @@ namespace com.fenrevio.android.tablet
 
             SetContentView (Resource.Layout.VideoView);
             _context = this;
-            string videoID = Intent.Extras.GetString("videoURI");
+            string location = Intent.Extras.GetString("videoURI");
             mediaID = Intent.Extras.GetString("videoID");
             bRequireAccept = bool.Parse(Intent.Extras.GetString("RequireAccept"));
-            videoURI = CGlobals.mainURI + "Medias/" + CGlobals.User.AccountID + "/" + videoID;
+            videoURI = CGlobals.mainURI + "Medias/" + CGlobals.User.AccountID + "/" + location;
             videoView1 = FindViewById<VideoView>(Resource.Id.videoView1);
             if (bundle == null)
             {
