@@ -267,14 +267,14 @@ namespace com.fenrevio.android.tablet
 
             if (requestCode == 1)
             {
-                string btnAccept = "";
-                string btnDecline = "";
+                string title = "";
+                string message = "";
 
-                CGlobals.GetSkinMessage("Main", "Accept", ref btnAccept, ref btnDecline);
+                CGlobals.GetSkinMessage("Main", "Accept", ref title, ref message);
 
                 AlertDialog.Builder alert = new AlertDialog.Builder(this);
 
-                alert.SetMessage(btnDecline);
+                alert.SetMessage(message);
                 alert.SetPositiveButton("Accept", (object sender, DialogClickEventArgs args) => AcceptView(mediaID));
                 alert.SetNegativeButton("Decline", (object sender, DialogClickEventArgs args) => DeclineView(mediaID));
 

@@ -29,9 +29,9 @@ namespace com.fenrevio.android.tablet
             handler = new Handler(HandlerHandleMessage);
             try
             {
-                string package_name = this.PackageManager.GetPackageInfo(PackageName, 0).VersionName;
-                string package_version = this.PackageManager.GetPackageInfo(PackageName, 0).VersionCode.ToString();
-                Title = "FenreVio " + package_name + "." + package_version;
+                string version = this.PackageManager.GetPackageInfo(PackageName, 0).VersionName;
+                string versionCode = this.PackageManager.GetPackageInfo(PackageName, 0).VersionCode.ToString();
+                Title = "FenreVio " + version + "." + versionCode;
             }
             catch
             {
